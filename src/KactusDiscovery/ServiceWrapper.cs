@@ -1,0 +1,28 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Makes the sessionful channel to a service of the application server:
+    /// net.tcp://valueA/valueB, valueA being the host and port and valueB the service's name.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        #region Constructor
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            // The channel opens on its first call.
+            Channel = factory.CreateChannel();
+        }
+
+        #endregion
+
+        #region Properties
+
+        public T Channel { get; private set; }
+
+        #endregion
+    }
+}
