@@ -40,7 +40,7 @@ namespace KNmPlbrsBD
         /// <summary>
         /// Reconnects with the endpoint values saved by Set_Appserver and repeats the login with
         /// the last data passed to ProgramLogin. It requires both to have run at least once, and a
-        /// login result of 1 is raised as a COMException carrying the server's error text.
+        /// login result of 1 is raised as a COMException carrying its error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -57,10 +57,14 @@ namespace KNmPlbrsBD
 
         /// <summary>
         /// Stores the endpoint values for later reconnects and creates a new channel. The previous
-        /// channel is replaced without being closed.
+        /// channel is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             this.g_valueA = valueA;
             this.g_valueB = valueB;
             this.com = new ServiceWrapper<ServiceReference.IKNmPlbrsWCF>(valueA, valueB).Channel;
@@ -91,12 +95,11 @@ namespace KNmPlbrsBD
                 object _result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (_result == null) ? DBNull.Value : _result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta before the timeout, so it is not sent again.
                 InicializaServer();
-
-                object _result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (_result == null) ? DBNull.Value : _result;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -303,13 +306,13 @@ namespace KNmPlbrsBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -501,15 +504,11 @@ namespace KNmPlbrsBD
                 pDataOUT = pDataOut;
                 return _result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have run the statement before the timeout, so it is not run again.
                 InicializaServer();
-                Object[] pData = (Object[])pDataIN;
-                object[] pDataOut;
-                int _result = com.EjecutarSQL(pData, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return _result;
-
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -154,12 +154,18 @@ namespace KNmPlbrsBD.Tests
         [Fact]
         public void ProgramLogin_Refused_ReturnsOneAndTheServersText()
         {
+            object data;
+            string error;
             using (KNmPlbrs appServer = Connect())
             {
-                object data;
-                string error;
                 Assert.Equal(1, appServer.ProgramLogin(new object[] { "ana", "" }, out data, out error));
                 Assert.Equal("The password is missing", error);
+            }
+            using (KNmPlbrs appServer = new KNmPlbrs())
+            {
+                // No server listens there, so the login fails too.
+                appServer.Set_Appserver("localhost:1", "KNmPlbrsWCF");
+                Assert.Equal(1, appServer.ProgramLogin(new object[] { "ana", "clave" }, out data, out error));
             }
         }
 
