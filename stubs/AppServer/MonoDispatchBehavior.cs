@@ -1,7 +1,9 @@
-// Stand-in for the application server: works around two faults of Mono's WCF dispatcher.
-// Its formatters ignore [ServiceKnownType], so object[] inside object fails; and a FaultException
-// thrown by an operation reaches the error path wrapped, so the client gets no fault.
+// Stand-in for the application server: works around three faults of Mono's WCF dispatcher.
+// Its formatters ignore [ServiceKnownType], so object[] inside object fails; a FaultException
+// thrown by an operation reaches the error path wrapped, so the client gets no fault; and its TCP
+// listener forgets a client that connects while a closed channel still holds a disposed socket.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.ServiceModel;
@@ -23,6 +25,10 @@ namespace AppServer
                 endpointDispatcher.DispatchRuntime.Operations[operation.Name].Formatter = new Formatter(operation);
             }
             endpointDispatcher.ChannelDispatcher.ErrorHandlers.Add(this);
+            // The TCP listener under the transaction listener drops its channels when they start closing.
+            object listener = endpointDispatcher.ChannelDispatcher.Listener;
+            listener = listener.GetType().GetField("inner_listener", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listener);
+            listener.GetType().GetField("accepted_channels", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(listener, new AcceptedChannels());
         }
 
         public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters)
@@ -53,6 +59,22 @@ namespace AppServer
             fault = Message.CreateMessage(version, messageFault, "http://www.w3.org/2005/08/addressing/soap/fault");
             // Without RelatesTo the client drops the session.
             fault.Headers.RelatesTo = OperationContext.Current.IncomingMessageHeaders.MessageId;
+        }
+
+        #endregion
+
+        #region AcceptedChannels
+
+        /// <summary>
+        /// The listener's accepted channels, each of them removed before its socket is closed.
+        /// </summary>
+        private class AcceptedChannels : SynchronizedCollection<IDuplexSessionChannel>
+        {
+            protected override void InsertItem(int index, IDuplexSessionChannel item)
+            {
+                item.Closing += delegate { Remove(item); };
+                base.InsertItem(index, item);
+            }
         }
 
         #endregion
