@@ -18,9 +18,9 @@ namespace KNmPlbrsBD
         /// <summary>
         /// Permite hacer la conexion inicial con el servidor de aplicaciones.
         /// </summary>
-        /// <param name="valueA"></param>
-        /// <param name="valueB"></param>
-        void Set_Appserver(string valueA, string valueB);
+        /// <param name="pStServidor">Host y puerto del servidor de aplicaciones.</param>
+        /// <param name="pStServicio">Nombre del servicio en ese servidor.</param>
+        void Set_Appserver(string pStServidor, string pStServicio);
 
         //Proceso cargar Programa
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

@@ -28,8 +28,8 @@ namespace KNmPlbrsBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Servicio;
 
         public KNmPlbrs()
         {
@@ -44,7 +44,7 @@ namespace KNmPlbrsBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             // Both out arguments write the shared fields, so the previous login output and error
             // text are overwritten.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -59,15 +59,15 @@ namespace KNmPlbrsBD
         /// Stores the endpoint values for later reconnects and creates a new channel. The previous
         /// channel is aborted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new ServiceWrapper<ServiceReference.IKNmPlbrsWCF>(valueA, valueB).Channel;
+            this.g_Servidor = pStServidor;
+            this.g_Servicio = pStServicio;
+            this.com = new ServiceWrapper<ServiceReference.IKNmPlbrsWCF>(pStServidor, pStServicio).Channel;
            
         }
 
