@@ -118,7 +118,7 @@ namespace KNmPlbrsBD
             Params = (Params is DBNull) ? "" : Params;
             // The service takes object[]; a non-array value is wrapped, so a single scalar travels
             // as a one-element array.
-            object[] parametros = (Params is object[] && !(Params is DBNull)) ? (object[])Params : new object[] { Params };
+            object[] parametros = (Params is object[]) ? (object[])Params : new object[] { Params };
             try
             {
                 object _result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
@@ -435,8 +435,7 @@ namespace KNmPlbrsBD
             try
             {
                 Object[] pData = (Object[])pDataIN;
-                int _result = com.GenerarRMT(pData);
-                return _result;
+                return com.GenerarRMT(pData);
             }
             catch (System.ServiceModel.FaultException e)
             {
