@@ -5,7 +5,7 @@ using Xunit;
 namespace KNmPlbrsBD.Tests
 {
     /// <summary>
-    /// Does the COM caller's part against the stand-in server, one test a job, then the rules.
+    /// Does the COM caller's part against the stand-in server: what it calls, then the rules.
     /// </summary>
     [Collection("AppServer")]
     public class KNmPlbrsTests
@@ -37,7 +37,7 @@ namespace KNmPlbrsBD.Tests
 
         #endregion
 
-        #region Jobs
+        #region Calls
 
         [Fact]
         public void Connect_ReachesTheServer()
@@ -70,18 +70,18 @@ namespace KNmPlbrsBD.Tests
                 object ownerData = null;
                 object parameters = new object[] { "p" };
                 object rows = new object[] { new object[] { 1, "uno" }, new object[] { 2, "dos" } };
-                Assert.Same(DBNull.Value, appServer.AS_ApplyUpdates("Jobs", rows, 0, out errorCount, ref ownerData));
+                Assert.Same(DBNull.Value, appServer.AS_ApplyUpdates("Empleados", rows, 0, out errorCount, ref ownerData));
                 Assert.Equal(0, errorCount);
-                Assert.Equal(new object[] { new object[] { 1, "uno" } }, appServer.AS_GetRecords("Jobs", 1, out recsOut, 0, "SELECT", ref parameters, ref ownerData));
+                Assert.Equal(new object[] { new object[] { 1, "uno" } }, appServer.AS_GetRecords("Empleados", 1, out recsOut, 0, "SELECT", ref parameters, ref ownerData));
                 Assert.Equal(1, recsOut);
                 Assert.Equal("", parameters);
-                Assert.Equal(new object[] { 2, "dos" }, appServer.AS_RowRequest("Jobs", 1, 0, ref ownerData));
-                Assert.Equal(new object[] { "p" }, appServer.AS_GetParams("Jobs", ref ownerData));
+                Assert.Equal(new object[] { 2, "dos" }, appServer.AS_RowRequest("Empleados", 1, 0, ref ownerData));
+                Assert.Equal(new object[] { "p" }, appServer.AS_GetParams("Empleados", ref ownerData));
                 object executed = new object[] { "q" };
-                appServer.AS_Execute("Jobs", "UPDATE", ref executed, ref ownerData);
-                Assert.Equal(new object[] { "q" }, appServer.AS_GetParams("Jobs", ref ownerData));
-                Assert.Equal(new object[] { "d" }, appServer.AS_DataRequest("Jobs", new object[] { "d" }));
-                Assert.Contains("Jobs", ((string)appServer.AS_GetProviderNames()).Split(','));
+                appServer.AS_Execute("Empleados", "UPDATE", ref executed, ref ownerData);
+                Assert.Equal(new object[] { "q" }, appServer.AS_GetParams("Empleados", ref ownerData));
+                Assert.Equal(new object[] { "d" }, appServer.AS_DataRequest("Empleados", new object[] { "d" }));
+                Assert.Contains("Empleados", ((string)appServer.AS_GetProviderNames()).Split(','));
             }
         }
 
